@@ -68,6 +68,8 @@ namespace Example
 
         private static string Texto(object valor)
         {
+            if (valor is DBNull)
+                return "DBNull";
             if (valor is byte[])
                 return Encoding.UTF8.GetString((byte[])valor).Replace("\n", " | ");
             if (valor is object[])
