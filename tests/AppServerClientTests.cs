@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
 using AppServer;
@@ -11,7 +12,7 @@ namespace KactusAppServerClient.Tests
     public abstract class ConServidor : IDisposable
     {
         private readonly string puerto;
-        private Servidor servidor;
+        protected Servidor servidor;
         protected readonly AppServerClient Cliente = new AppServerClient();
         protected object Owner;
 
@@ -66,6 +67,10 @@ namespace KactusAppServerClient.Tests
 
             Assert.Equal(1, Login("otra", out datos, out error));
             Assert.Equal("Usuario o contraseña incorrectos", error);
+
+            Reiniciar("secreto");
+            Assert.Equal(1, Login("secreto", out datos, out error));
+            Assert.NotEqual("", error);
         }
     }
 
@@ -163,10 +168,10 @@ namespace KactusAppServerClient.Tests
         {
             Login();
             Reiniciar("secreto");
-            object salida;
-            string error;
-            Assert.Equal(1, Cliente.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
-            Assert.Equal("No hay empresa asignada", error);
+            servidor.Tablas["EMPLEADOS"] = new List<string> { "1;Ana" };
+            int cantidad;
+            object parametros = "";
+            Assert.Equal(Paquete("1;Ana"), Cliente.AS_GetRecords("EMPLEADOS", -1, out cantidad, 0, "", ref parametros, ref Owner));
         }
 
         [Fact]
@@ -174,10 +179,29 @@ namespace KactusAppServerClient.Tests
         {
             Login();
             Reiniciar("otra");
+            int cantidad;
+            object parametros = "";
+            COMException ex = Assert.Throws<COMException>(() => Cliente.AS_GetRecords("EMPLEADOS", -1, out cantidad, 0, "", ref parametros, ref Owner));
+            Assert.Equal("Usuario o contraseña incorrectos", ex.Message);
+        }
+
+        [Fact]
+        public void TrasUnTimeout_AS_ApplyUpdatesYEjecutarSQLNoReenvian()
+        {
+            Login();
+            Reiniciar("secreto");
+            int cantidad;
+            COMException ex = Assert.Throws<COMException>(() => Cliente.AS_ApplyUpdates("EMPLEADOS", Paquete("1;Ana"), 0, out cantidad, ref Owner));
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+            Assert.False(servidor.Tablas.ContainsKey("EMPLEADOS"));
+
+            Cliente.Set_Appserver("localhost", "18504");
+            Login();
+            Reiniciar("secreto");
             object salida;
             string error;
-            COMException ex = Assert.Throws<COMException>(() => Cliente.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
-            Assert.Equal("Usuario o contraseña incorrectos", ex.Message);
+            ex = Assert.Throws<COMException>(() => Cliente.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
         }
 
         [Fact]

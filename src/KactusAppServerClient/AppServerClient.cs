@@ -119,15 +119,9 @@ namespace KactusAppServerClient
                 else
                     return tem;
             }
-            catch (TimeoutException)   //evalua perdida de conexion unicamente
+            catch (TimeoutException acEx)   //evalua perdida de conexion unicamente
             {
-                InicializaServer();
-                tem = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (tem == null)
-                    return DBNull.Value;
-                else
-                    return tem;
+                throw new COMException(acEx.GetType().FullName + Message);
             }
             catch (Exception acEx)
             {
@@ -361,13 +355,13 @@ namespace KactusAppServerClient
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)   //evalua perdida de conexion unicamente
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception acEx)
             {
@@ -601,14 +595,9 @@ namespace KactusAppServerClient
                 pDataOUT = PD;
                 return inter;
             }
-            catch (TimeoutException)
+            catch (TimeoutException acEx)
             {
-                InicializaServer();
-                object[] PD;
-                object[] PdataIn = (object[])pDataIN;
-                int inter = com.EjecutarSQL(PdataIn, out PD, out pStError);
-                pDataOUT = PD;
-                return inter;
+                throw new COMException(acEx.GetType().FullName + "  " + Message);
             }
             catch (Exception acEx)
             {
