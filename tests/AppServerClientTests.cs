@@ -11,7 +11,7 @@ namespace KactusAppServerClient.Tests
     // Each test hosts the stand-in server on its class's own port and logs in as the COM caller does.
     public abstract class ConServidor : IDisposable
     {
-        private readonly string puerto;
+        protected readonly string puerto;
         protected Servidor servidor;
         protected readonly AppServerClient Cliente = new AppServerClient();
         protected object Owner;
@@ -195,7 +195,7 @@ namespace KactusAppServerClient.Tests
             Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
             Assert.False(servidor.Tablas.ContainsKey("EMPLEADOS"));
 
-            Cliente.Set_Appserver("localhost", "18504");
+            Cliente.Set_Appserver("localhost", puerto);
             Login();
             Reiniciar("secreto");
             object salida;
