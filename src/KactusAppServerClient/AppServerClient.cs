@@ -14,7 +14,7 @@ namespace KactusAppServerClient
     public interface IAppServerClient
     {
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in,
                           out object p_data_out
@@ -71,8 +71,8 @@ namespace KactusAppServerClient
         object g_data_in;
         object g_data_out;
         String g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public AppServerClient()
         {
@@ -80,7 +80,7 @@ namespace KactusAppServerClient
         #region Metodos No Midas.org
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -324,12 +324,12 @@ namespace KactusAppServerClient
         #endregion
 
         #region Producto
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
-            com = new ServiceWrapper<KactusAppServerClient.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KactusAppServerClient.ServiceReference.IAppServerWcf>(host, port).Channel;
 
         }
         #endregion
