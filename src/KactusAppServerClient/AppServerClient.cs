@@ -94,15 +94,15 @@ namespace KactusAppServerClient
         #region Metodos mindas.org
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object tem;
+            object resultado;
             try
             {
-                tem = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (tem == null)
+                if (resultado == null)
                     return DBNull.Value;
                 else
-                    return tem;
+                    return resultado;
             }
             catch (FaultException acEx)
             {
@@ -112,12 +112,12 @@ namespace KactusAppServerClient
             catch (CommunicationException)    //cubre caida total del Server o los Proxies (WCF)
             {
                 InicializaServer();
-                tem = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (tem == null)
+                if (resultado == null)
                     return DBNull.Value;
                 else
-                    return tem;
+                    return resultado;
             }
             catch (TimeoutException acEx)   //evalua perdida de conexion unicamente
             {
@@ -343,9 +343,9 @@ namespace KactusAppServerClient
                 g_data_in = p_data_in;
                 object[] P_DATA_IN = (object[])p_data_in;
                 object[] p_DATA_OUT;
-                int nvvvv = com.ProgramLogin(P_DATA_IN, out p_DATA_OUT, out p_txtError);
+                int resultado = com.ProgramLogin(P_DATA_IN, out p_DATA_OUT, out p_txtError);
                 p_data_out = p_DATA_OUT;
-                return nvvvv;
+                return resultado;
             }
             catch (FaultException acEx)
             {
@@ -384,9 +384,9 @@ namespace KactusAppServerClient
             try
             {
                 object[] PD;
-                int purb = com.Generic(in_obj, out PD);
+                int resultado = com.Generic(in_obj, out PD);
                 pDataOUT = PD;
-                return purb;
+                return resultado;
             }
             catch (FaultException acEx)
             {
@@ -506,9 +506,8 @@ namespace KactusAppServerClient
 
             try
             {
-                 object[] pPa= (object[])pDataIN;
-                int vv = com.GenerarRMT(pPa);
-                return vv;
+                object[] aParams = (object[])pDataIN;
+                return com.GenerarRMT(aParams);
 
             }
             catch (FaultException acEx)
@@ -539,8 +538,8 @@ namespace KactusAppServerClient
         {
             try
             {
-                object[] purb = (object[])pDataIN;
-                com.AsignaEmpresa(purb);
+                object[] aParams = (object[])pDataIN;
+                com.AsignaEmpresa(aParams);
 
             }
             catch (FaultException faultEx)
@@ -575,10 +574,10 @@ namespace KactusAppServerClient
                 object[] PD;
                 object[] PdataIn = (object[])pDataIN;
 
-                int inter = com.EjecutarSQL(PdataIn, out PD, out pStError);
+                int resultado = com.EjecutarSQL(PdataIn, out PD, out pStError);
 
                 pDataOUT = PD;
-                return inter;
+                return resultado;
 
                     
             }
@@ -591,9 +590,9 @@ namespace KactusAppServerClient
                 InicializaServer();
                 object[] PD;
                 object[] PdataIn = (object[])pDataIN;
-                int inter = com.EjecutarSQL(PdataIn, out PD, out pStError);
+                int resultado = com.EjecutarSQL(PdataIn, out PD, out pStError);
                 pDataOUT = PD;
-                return inter;
+                return resultado;
             }
             catch (TimeoutException acEx)
             {
