@@ -4,8 +4,6 @@ using Midas;
 using KactusDiscovery;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using KactusAppServerClient;
-using System.Resources;
 
 
 namespace KactusAppServerClient
@@ -138,7 +136,7 @@ namespace KactusAppServerClient
                 Params = "";
 
             object[] aParams = null;        //reservo espacio
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 aParams = (object[])Params;
             }
